@@ -1,0 +1,12 @@
+using MivaRel.Components;
+
+namespace MivaRel
+{
+    public partial class MainPage : ContentPage
+    {
+        public MainPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

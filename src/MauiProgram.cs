@@ -1,0 +1,67 @@
+using MivaRel.Components.Components.Tools;
+using MivaRel.Components.Models;
+using Microsoft.AspNetCore.Components.WebView.Maui;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Logging;
+using Radzen;
+using System;
+using System.IO;
+
+namespace MivaRel
+{
+    public static class MauiProgram
+    {
+        public static MauiApp CreateMauiApp()
+        {
+            string webViewDataFolder = Path.Combine(
+                Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+                "MivaRel",
+                "WebView2");
+            // Set before any web view is created, since WebView2 reads this variable when it
+            // starts.
+            Environment.SetEnvironmentVariable("WEBVIEW2_USER_DATA_FOLDER", webViewDataFolder);
+
+            var builder = MauiApp.CreateBuilder();
+
+            // If appsettings.json is missing, Build throws and the registrations below are
+            // skipped; the message goes only to the console and the app is still built.
+            try
+            {
+                #region AppSettings.json:
+                var configBuilder = new ConfigurationBuilder()
+                    .SetBasePath(Constants.SettingsDirectory)
+                    .AddJsonFile("appsettings.json", optional: false, reloadOnChange: true);
+
+                var config = configBuilder.Build();
+
+                // Bind the AppConfig section to AppConfig
+                var appConfig = new AppConfig();
+                // Keys absent from the section keep their AppConfig defaults.
+                config.GetSection("AppConfig").Bind(appConfig);
+                #endregion
+
+                builder
+                    .UseMauiApp<App>()
+                    .ConfigureFonts(fonts =>
+                    {
+                        // This alias must match the FontFamily used by the styles in App.xaml.
+                        fonts.AddFont("OpenSans-Regular.ttf", "OpenSansRegular");
+                    });
+
+                builder.Services.AddMauiBlazorWebView();
+
+                if (appConfig != null)
+                    builder.Services.AddSingleton<AppConfig>(appConfig);
+
+                builder.Services.AddRadzenComponents();
+
+                builder.Services.AddScoped<NotificationService>();
+                builder.Services.AddScoped<DialogService>();
+            }
+            catch (Exception ex)
+            { Console.WriteLine(ex.Message); }
+
+            return builder.Build();
+        }
+    }
+}
