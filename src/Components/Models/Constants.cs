@@ -3,7 +3,7 @@ namespace MivaRel.Components.Models
     internal class Constants
     {
         //Constants
-        public readonly static string SettingsDirectory = "C:\\EvteRen\\LotSpec Remote Client\\";
+        public readonly static string SettingsDirectory = Environment.GetEnvironmentVariable("LSRM_SETTINGS_DIRECTORY") ?? "C:\\EvteRen\\LotSpec Remote Client\\";
         public const string SettingsFile = "appsettings.json";
         public const string Stop = "Stop";
 

@@ -39,7 +39,7 @@ namespace MivaRel.Components.Pages
 			builder.AddAttribute(8, "class", "lsrm-settings-buttons-div");
 			builder.OpenElement(9, "button");
 			builder.AddAttribute(10, "class", "lsrm-button");
-			builder.AddAttribute(11, "title", "Add a server running GarbeRen Remote Manager");
+			builder.AddAttribute(11, "title", Constants.AddServerButtonText);
 			builder.AddAttribute(12, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, DoAddServer));
 			builder.AddContent(13, "Add Server");
 			builder.CloseElement();
@@ -163,7 +163,7 @@ namespace MivaRel.Components.Pages
 				message = ex.Message;
 				lsrmNotification.ShowErrorNotification(message);
 				Console.WriteLine(ex.Message);
-                GarbeRen.Logging.LogService._logger.LogError("DoSave", ex);
+                LotSpec.Logging.LogService._logger.LogError("DoSave", ex);
             }
 		}
 
@@ -209,7 +209,7 @@ namespace MivaRel.Components.Pages
 			{
 				lsrmNotification.ShowErrorNotification(ex.Message);
 				Console.WriteLine(ex.Message);
-                GarbeRen.Logging.LogService._logger.LogError("DoCancel", ex);
+                LotSpec.Logging.LogService._logger.LogError("DoCancel", ex);
             }
 		}
 
@@ -251,7 +251,7 @@ namespace MivaRel.Components.Pages
 			{
 				lsrmNotification.ShowErrorNotification(ex.Message);
 				Console.WriteLine(ex.Message);
-				GarbeRen.Logging.LogService._logger.LogError("DoAddServer", ex);
+				LotSpec.Logging.LogService._logger.LogError("DoAddServer", ex);
 			}
 		}
 
@@ -289,7 +289,7 @@ namespace MivaRel.Components.Pages
 			{
 				lsrmNotification.ShowErrorNotification(ex.Message);
 				Console.WriteLine(ex.Message);
-				GarbeRen.Logging.LogService._logger.LogError("DoRemoveServer", ex);
+				LotSpec.Logging.LogService._logger.LogError("DoRemoveServer", ex);
 			}
 		}
 
@@ -304,7 +304,7 @@ namespace MivaRel.Components.Pages
 			}
 			catch(ArgumentException ex)
 			{
-                GarbeRen.Logging.LogService._logger.LogError("OnInitializedAsync", ex);
+                LotSpec.Logging.LogService._logger.LogError("OnInitializedAsync", ex);
                 Console.WriteLine(ex.Message);
 			}
 		}
@@ -356,11 +356,11 @@ namespace MivaRel.Components.Pages
 						{
 							isProcessing = false;
 							serverListLoad.Add(new ServerSettings { ServerName = server });
-							GarbeRen.Logging.LogService._logger.LogWarning(ex.Message);
+							LotSpec.Logging.LogService._logger.LogWarning(ex.Message);
 							continue;
 						}
 						Console.WriteLine(ex.Message);
-                        GarbeRen.Logging.LogService._logger.LogError("LoadServerSettings", ex);
+                        LotSpec.Logging.LogService._logger.LogError("LoadServerSettings", ex);
                     }
 				}
 			}
@@ -378,7 +378,7 @@ namespace MivaRel.Components.Pages
 			}catch (Exception ex)
 			{
 				Console.WriteLine(ex.Message);
-                GarbeRen.Logging.LogService._logger.LogError("LoadServerSettings", ex);
+                LotSpec.Logging.LogService._logger.LogError("LoadServerSettings", ex);
 
             }
 		}
