@@ -38,6 +38,8 @@ namespace MivaRel
                 var appConfig = new AppConfig();
                 // Keys absent from the section keep their AppConfig defaults.
                 config.GetSection("AppConfig").Bind(appConfig);
+                // The stored selection of an earlier run is cleared, so no action falls on it.
+                appConfig.Initialize();
                 #endregion
 
                 builder

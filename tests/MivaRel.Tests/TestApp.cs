@@ -1,0 +1,95 @@
+using System.Diagnostics;
+using System.Net.Http;
+using System.Runtime.CompilerServices;
+using System.Text.Json;
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.Hosting;
+using MivaRel.Components;
+using Radzen;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace MivaRel.Tests;
+
+/// <summary>
+/// Builds the app as the program does, on a settings folder of the tests' own, and renders its
+/// Routes at a path.
+/// </summary>
+internal static class TestApp
+{
+	public static readonly string SettingsDirectory = Path.Combine(Path.GetTempPath(), "lsrm-tests-" + Environment.ProcessId) + Path.DirectorySeparatorChar;
+
+	public static string SettingsFile => SettingsDirectory + "appsettings.json";
+
+	// Constants.SettingsDirectory is read once, so the folder is set before any test runs.
+	[ModuleInitializer]
+	internal static void SetSettingsDirectory()
+	{
+		Directory.CreateDirectory(SettingsDirectory);
+		Environment.SetEnvironmentVariable("LSRM_SETTINGS_DIRECTORY", SettingsDirectory);
+	}
+
+	public static MauiApp Create(bool testData, params string[] servers)
+	{
+		File.WriteAllText(SettingsFile, JsonSerializer.Serialize(new
+		{
+			Logging = new { LogLevel = new { Default = "Information" } },
+			AppConfig = new { ServerList = servers, TimeoutCount = 30, RefreshSeconds = 600, TestData = testData, SelectedServer = "VM-ACAD-2025" }
+		}));
+		return MauiProgram.CreateMauiApp();
+	}
+
+	public static IRenderedComponent<Routes> RenderAt(this BunitContext context, MauiApp app, string path)
+	{
+		// Radzen's services need bUnit's navigation and JS runtime, not the web view's; the rest,
+		// AppConfig among them, comes from the app.
+		context.Services.AddRadzenComponents();
+		context.Services.AddFallbackServiceProvider(app.Services);
+		context.JSInterop.Mode = JSRuntimeMode.Loose;
+		context.Services.GetRequiredService<NavigationManager>().NavigateTo(path);
+		return context.Render<Routes>();
+	}
+}
+
+/// <summary>
+/// The remote service's stand-in, started as its own process on localhost:9000 for one test.
+/// </summary>
+internal sealed class RemoteServer : IDisposable
+{
+	public const string Address = "http://localhost:9000/api/";
+
+	private readonly Process process;
+
+	public readonly HttpClient Client = new HttpClient { BaseAddress = new Uri(Address) };
+
+	public RemoteServer()
+	{
+		process = Process.Start(new ProcessStartInfo("dotnet", $"RemoteServer.dll --urls http://localhost:9000")
+		{
+			WorkingDirectory = AppContext.BaseDirectory,
+			RedirectStandardOutput = true
+		});
+		for (var tries = 0; ; tries++)
+		{
+			try
+			{
+				Client.GetStringAsync("Server/Status").GetAwaiter().GetResult();
+				return;
+			}
+			catch (HttpRequestException) when (tries < 100)
+			{
+				Thread.Sleep(100);
+			}
+		}
+	}
+
+	public string Get(string path) => Client.GetStringAsync(path).GetAwaiter().GetResult();
+
+	public void Dispose()
+	{
+		process.Kill();
+		process.WaitForExit();
+	}
+}
