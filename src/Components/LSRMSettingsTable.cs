@@ -31,8 +31,8 @@ public class LSRMSettingsTable : ComponentBase
 	private DialogService DialogService { get; set; }
 
 	/// <summary>
-	/// Each text row is built inside its own region, so the rows share the sequence numbers of
-	/// AddTextRow without clashing.
+	/// Each row is built inside its own region, so the rows share the sequence numbers of
+	/// AddDropDownRow and AddTextRow without clashing.
 	/// </summary>
 	protected override void BuildRenderTree(RenderTreeBuilder __builder)
 	{
@@ -40,58 +40,59 @@ public class LSRMSettingsTable : ComponentBase
 		__builder.AddAttribute(1, "class", "lsrm-settings-table");
 		__builder.OpenElement(2, "tbody");
 
-		__builder.OpenElement(3, "tr");
-		__builder.AddMarkupContent(4, "<td>Server Type</td>");
-		__builder.OpenElement(5, "td");
-		__builder.OpenComponent<RadzenDropDown<int>>(6);
-		__builder.AddComponentParameter(7, "Data", serverTypes);
-		__builder.AddComponentParameter(8, "TextProperty", "Text");
-		__builder.AddComponentParameter(9, "ValueProperty", "Id");
-		__builder.AddComponentParameter(10, "Value", data.ServerTypeId);
-		__builder.AddComponentParameter(11, "ValueChanged", EventCallback.Factory.Create<int>(this, value => data.ServerTypeId = value));
-		__builder.CloseComponent();
-		__builder.CloseElement();
-		__builder.CloseElement();
-
-		__builder.OpenElement(12, "tr");
-		__builder.AddMarkupContent(13, "<td>Session Count</td>");
-		__builder.OpenElement(14, "td");
-		__builder.OpenComponent<RadzenDropDown<int>>(15);
-		__builder.AddComponentParameter(16, "Data", sessionCounts);
-		__builder.AddComponentParameter(17, "TextProperty", "Text");
-		__builder.AddComponentParameter(18, "ValueProperty", "Count");
-		__builder.AddComponentParameter(19, "Value", data.SessionCountId);
-		__builder.AddComponentParameter(20, "ValueChanged", EventCallback.Factory.Create<int>(this, value => data.SessionCountId = value));
-		__builder.CloseComponent();
-		__builder.CloseElement();
-		__builder.CloseElement();
-
-		__builder.OpenRegion(21);
+		__builder.OpenRegion(3);
+		AddDropDownRow(__builder, "Server Type", serverTypes, "Id", data.ServerTypeId, value => data.ServerTypeId = value);
+		__builder.CloseRegion();
+		__builder.OpenRegion(4);
+		AddDropDownRow(__builder, "Session Count", sessionCounts, "Count", data.SessionCountId, value => data.SessionCountId = value);
+		__builder.CloseRegion();
+		__builder.OpenRegion(5);
 		AddTextRow(__builder, "Dispatch Queue", Constants.DispatchQueueText, data.QueueName, value => data.QueueName = value, Constants.QueueChangeWarning);
 		__builder.CloseRegion();
-		__builder.OpenRegion(22);
+		__builder.OpenRegion(6);
 		AddTextRow(__builder, "Startup Arguments", Constants.StartupArgumentsText, data.StartUpArg, value => data.StartUpArg = value, Constants.StartupArgChangeWarning);
 		__builder.CloseRegion();
-		__builder.OpenRegion(23);
+		__builder.OpenRegion(7);
 		AddTextRow(__builder, "Executable File", Constants.ExecutableFileText, data.ExecFile, value => data.ExecFile = value, null);
 		__builder.CloseRegion();
-		__builder.OpenRegion(24);
+		__builder.OpenRegion(8);
 		AddTextRow(__builder, "Max Failed Jobs", Constants.MaxFailedText, data.MaxFailedJobs, value => data.MaxFailedJobs = value, null);
 		__builder.CloseRegion();
-		__builder.OpenRegion(25);
+		__builder.OpenRegion(9);
 		AddTextRow(__builder, "Startup Time", Constants.StartupTimeText, data.StartupTime, value => data.StartupTime = value, null);
 		__builder.CloseRegion();
-		__builder.OpenRegion(26);
+		__builder.OpenRegion(10);
 		AddTextRow(__builder, "Max Server Dark Time", Constants.MaxServerDarkText, data.MaxDarkTime, value => data.MaxDarkTime = value, null);
 		__builder.CloseRegion();
-		__builder.OpenRegion(27);
+		__builder.OpenRegion(11);
 		AddTextRow(__builder, "Refresh Interval", Constants.RefreshIntervalText, data.RefreshInterval, value => data.RefreshInterval = value, null);
 		__builder.CloseRegion();
 
 		__builder.CloseElement();
 		__builder.CloseElement();
-		__builder.AddMarkupContent(28, "\r\n\r\n");
-		__builder.AddMarkupContent(29, "<style>\r\n\t.lsrm-settings-table {\r\n\t\twidth: 100%;\r\n\t\tbackground-color: #ffffff;\r\n\t\tpadding: 10px;\r\n\t}\r\n\r\n\t.lsrm-settings-table td {\r\n\t\tpadding: 5px;\r\n\t}\r\n\r\n\t.lsrm-settings-table td:nth-child(1) {\r\n\t\twidth: 30%;\r\n\t\tfont-weight: 500;\r\n\t}\r\n\r\n\t.lsrm-settings-table .rz-textbox, .lsrm-settings-table .rz-dropdown {\r\n\t\twidth: 100%;\r\n\t}\r\n</style>");
+		__builder.AddMarkupContent(12, "\r\n\r\n");
+		__builder.AddMarkupContent(13, "<style>\r\n\t.lsrm-settings-table {\r\n\t\twidth: 100%;\r\n\t\tbackground-color: #ffffff;\r\n\t\tpadding: 10px;\r\n\t}\r\n\r\n\t.lsrm-settings-table td {\r\n\t\tpadding: 5px;\r\n\t}\r\n\r\n\t.lsrm-settings-table td:nth-child(1) {\r\n\t\twidth: 30%;\r\n\t\tfont-weight: 500;\r\n\t}\r\n\r\n\t.lsrm-settings-table .rz-textbox, .lsrm-settings-table .rz-dropdown {\r\n\t\twidth: 100%;\r\n\t}\r\n</style>");
+	}
+
+	/// <summary>
+	/// A label and a drop-down over items whose valueProperty is bound to one setting.
+	/// </summary>
+	private void AddDropDownRow(RenderTreeBuilder __builder, string label, object items, string valueProperty, int value, Action<int> setValue)
+	{
+		__builder.OpenElement(0, "tr");
+		__builder.OpenElement(1, "td");
+		__builder.AddContent(2, label);
+		__builder.CloseElement();
+		__builder.OpenElement(3, "td");
+		__builder.OpenComponent<RadzenDropDown<int>>(4);
+		__builder.AddComponentParameter(5, "Data", items);
+		__builder.AddComponentParameter(6, "TextProperty", "Text");
+		__builder.AddComponentParameter(7, "ValueProperty", valueProperty);
+		__builder.AddComponentParameter(8, "Value", value);
+		__builder.AddComponentParameter(9, "ValueChanged", EventCallback.Factory.Create<int>(this, setValue));
+		__builder.CloseComponent();
+		__builder.CloseElement();
+		__builder.CloseElement();
 	}
 
 	/// <summary>

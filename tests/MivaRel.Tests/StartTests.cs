@@ -1,6 +1,7 @@
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.WebView.Maui;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
@@ -33,6 +34,34 @@ public class StartTests : BunitContext
 		var root = Assert.Single(webView.RootComponents);
 		Assert.Equal("#app", root.Selector);
 		Assert.Equal(typeof(Routes), root.ComponentType);
+	}
+
+	[Fact]
+	public void Logging_WritesApplicationAndVersionFromTheConfiguredLevel()
+	{
+		var output = new StringWriter();
+		var console = Console.Out;
+		Console.SetOut(output);
+		try
+		{
+			var app = TestApp.Create(true);
+			app.Services.GetRequiredService<IApplication>();
+			// App names the version of the entry assembly, which under a test runner is the runner's.
+			Assert.Matches(@"Event \[LotSpec Remote Manager \d+\.\d+\.\d+\] Application started", output.ToString());
+			Assert.Contains($"Platform {Environment.OSVersion.Platform}", output.ToString());
+
+			output.GetStringBuilder().Clear();
+			LotSpec.Logging.LogService.Initialize(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string> { ["Logging:LogLevel:Default"] = "Warning" }).Build(),
+				"", "LotSpec Remote Manager", "2.3.1", "Unix", "Linux");
+			LotSpec.Logging.LogService._logger.LogInformation("not written");
+			LotSpec.Logging.LogService._logger.LogError("DoSave", new InvalidOperationException("broken"));
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		var line = Assert.Single(output.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries));
+		Assert.EndsWith("Error [LotSpec Remote Manager 2.3.1] DoSave: InvalidOperationException: broken", line);
 	}
 
 	[Fact]

@@ -8,6 +8,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Hosting;
 using MivaRel.Components;
 using Radzen;
+using Xunit;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -50,6 +51,23 @@ internal static class TestApp
 		context.JSInterop.Mode = JSRuntimeMode.Loose;
 		context.Services.GetRequiredService<NavigationManager>().NavigateTo(path);
 		return context.Render<Routes>();
+	}
+
+	// Each element is found and fired on the renderer's thread, so no render can come between the
+	// two. The handler goes on by itself; the tests wait for what it shows.
+	public static void ClickButton(this IRenderedComponent<Routes> cut, string text)
+	{
+		cut.InvokeAsync(() => cut.FindAll("button").Single(button => button.TextContent.Trim().EndsWith(text)).Click()).Wait();
+	}
+
+	public static void SetValue(this IRenderedComponent<Routes> cut, string selector, object value)
+	{
+		cut.InvokeAsync(() => cut.Find(selector).Change(value)).Wait();
+	}
+
+	public static void WaitForText(this IRenderedComponent<Routes> cut, string text)
+	{
+		cut.WaitForAssertion(() => Assert.Contains(text, cut.Markup), TimeSpan.FromSeconds(10));
 	}
 }
 
