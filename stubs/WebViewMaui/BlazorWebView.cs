@@ -15,6 +15,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.FileProviders;
 using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging;
 using Microsoft.Maui.Controls;
 
 [assembly: XmlnsDefinition("http://schemas.microsoft.com/dotnet/2021/maui", "Microsoft.AspNetCore.Components.WebView.Maui")]
@@ -70,6 +71,7 @@ namespace Microsoft.AspNetCore.Components.WebView.Maui
 
 			var builder = WebApplication.CreateSlimBuilder();
 			builder.WebHost.UseUrls(address);
+			builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
 			var web = builder.Build();
 			web.UseWebSockets();
 			web.Run(async context =>
