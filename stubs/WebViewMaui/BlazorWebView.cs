@@ -104,7 +104,7 @@ namespace Microsoft.AspNetCore.Components.WebView.Maui
 			}
 			using (body)
 			{
-				if (!response.ContentType?.StartsWith("text/html") ?? true)
+				if (response.ContentType?.StartsWith("text/html") != true)
 				{
 					await body.CopyToAsync(response.Body);
 					return;
