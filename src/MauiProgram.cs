@@ -22,9 +22,10 @@ namespace MivaRel
             Environment.SetEnvironmentVariable("WEBVIEW2_USER_DATA_FOLDER", webViewDataFolder);
 
             var builder = MauiApp.CreateBuilder();
+            var appConfig = new AppConfig();
 
-            // If appsettings.json is missing, Build throws and the registrations below are
-            // skipped; the message goes only to the console and the app is still built.
+            // If appsettings.json is missing or malformed, the message goes only to the console
+            // and the app is built with the AppConfig defaults.
             try
             {
                 #region AppSettings.json:
@@ -35,33 +36,33 @@ namespace MivaRel
                 var config = configBuilder.Build();
 
                 // Bind the AppConfig section to AppConfig
-                var appConfig = new AppConfig();
                 // Keys absent from the section keep their AppConfig defaults.
                 config.GetSection("AppConfig").Bind(appConfig);
-                // The stored selection of an earlier run is cleared, so no action falls on it.
-                appConfig.Initialize();
                 #endregion
-
-                builder
-                    .UseMauiApp<App>()
-                    .ConfigureFonts(fonts =>
-                    {
-                        // This alias must match the FontFamily used by the styles in App.xaml.
-                        fonts.AddFont("OpenSans-Regular.ttf", "OpenSansRegular");
-                    });
-
-                builder.Services.AddMauiBlazorWebView();
-
-                if (appConfig != null)
-                    builder.Services.AddSingleton<AppConfig>(appConfig);
-
-                builder.Services.AddRadzenComponents();
-
-                builder.Services.AddScoped<NotificationService>();
-                builder.Services.AddScoped<DialogService>();
             }
             catch (Exception ex)
             { Console.WriteLine(ex.Message); }
+
+            // The stored selection of an earlier run is cleared, so no action falls on it.
+            appConfig.Initialize();
+
+            builder
+                .UseMauiApp<App>()
+                .ConfigureFonts(fonts =>
+                {
+                    // This alias must match the FontFamily used by the styles in App.xaml.
+                    fonts.AddFont("OpenSans-Regular.ttf", "OpenSansRegular");
+                });
+
+            builder.Services.AddMauiBlazorWebView();
+
+            if (appConfig != null)
+                builder.Services.AddSingleton<AppConfig>(appConfig);
+
+            builder.Services.AddRadzenComponents();
+
+            builder.Services.AddScoped<NotificationService>();
+            builder.Services.AddScoped<DialogService>();
 
             return builder.Build();
         }

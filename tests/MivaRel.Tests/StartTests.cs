@@ -37,6 +37,17 @@ public class StartTests : BunitContext
 	}
 
 	[Fact]
+	public void CreateMauiApp_WithoutSettingsFile_StartsWithTheDefaults()
+	{
+		File.Delete(TestApp.SettingsFile);
+		var app = MauiProgram.CreateMauiApp();
+
+		Assert.Null(app.Services.GetRequiredService<AppConfig>().ServerList);
+		var cut = this.RenderAt(app, "/Activity");
+		cut.WaitForText("Terminate");
+	}
+
+	[Fact]
 	public void Logging_WritesApplicationAndVersionFromTheConfiguredLevel()
 	{
 		var output = new StringWriter();
