@@ -101,4 +101,14 @@ public class SettingsTests : BunitContext
 		cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".rz-tabview-nav li")), TimeSpan.FromSeconds(10));
 		Assert.Equal(new[] { "VM-ACAD-2025" }, SavedServers());
 	}
+
+	[Fact]
+	public void ServerAnsweringWithoutSettings_KeepsItsTabAndStopsTheSpinner()
+	{
+		using var server = new FixedServer(new() { ["/api/Setting"] = "<html>Service starting</html>" });
+		var cut = this.RenderAt(TestApp.Create(false, "unknown.invalid", FixedServer.Host), "/Settings");
+
+		cut.WaitForAssertion(() => Assert.Equal(new[] { "unknown.invalid", FixedServer.Host }, cut.FindAll(".rz-tabview-nav li").Select(tab => tab.TextContent.Trim())), TimeSpan.FromSeconds(10));
+		Assert.Empty(cut.Find(".lsrm-waiting-div").Children);
+	}
 }

@@ -1,4 +1,6 @@
+using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Net;
 using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Text.Json;
@@ -110,4 +112,39 @@ internal sealed class RemoteServer : IDisposable
 		process.Kill();
 		process.WaitForExit();
 	}
+}
+
+/// <summary>
+/// A server on a loopback address of the tests' own, port 9000, for replies that the stand-in never
+/// gives: a GET of a listed path answers with its body, any other request with 404.
+/// </summary>
+internal sealed class FixedServer : IDisposable
+{
+	public const string Host = "127.0.0.3";
+
+	private readonly HttpListener listener = new HttpListener();
+
+	public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
+
+	public FixedServer(Dictionary<string, string> bodies)
+	{
+		listener.Prefixes.Add($"http://{Host}:9000/");
+		listener.Start();
+		Task.Run(async () =>
+		{
+			while (true)
+			{
+				var context = await listener.GetContextAsync();
+				var request = context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath;
+				Requests.Enqueue(request);
+				if (bodies.TryGetValue(context.Request.Url.AbsolutePath, out var body) && context.Request.HttpMethod == "GET")
+					await context.Response.OutputStream.WriteAsync(System.Text.Encoding.UTF8.GetBytes(body));
+				else
+					context.Response.StatusCode = 404;
+				context.Response.Close();
+			}
+		});
+	}
+
+	public void Dispose() => listener.Close();
 }

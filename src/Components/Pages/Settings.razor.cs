@@ -330,7 +330,7 @@ namespace MivaRel.Components.Pages
 						else { 
 							isProcessing = true;
 
-							var httpClient = new System.Net.Http.HttpClient();
+							using var httpClient = new System.Net.Http.HttpClient();
 							httpClient.Timeout = TimeSpan.FromSeconds(30); //give plenty of time
 
 							var uri = new Uri($"http://{server}:9000/api/Setting");
@@ -352,10 +352,10 @@ namespace MivaRel.Components.Pages
 					}
 					catch (Exception ex)
 					{
+						isProcessing = false;
+						serverListLoad.Add(new ServerSettings { ServerName = server });
 						if(ex is HttpRequestException || ex is TaskCanceledException)
 						{
-							isProcessing = false;
-							serverListLoad.Add(new ServerSettings { ServerName = server });
 							LotSpec.Logging.LogService._logger.LogWarning(ex.Message);
 							continue;
 						}
@@ -384,12 +384,12 @@ namespace MivaRel.Components.Pages
 		}
         private async Task SaveServerSettings(ServerSettings server)
         {
-			var httpClient = new HttpClient();
+			using var httpClient = new HttpClient();
 			var uri = new Uri($"http://{server.ServerName}:9000/api/Setting");
 
 			var jsonData = JsonSerializer.Serialize(server.MapFromServerSettings());
 
-			var content = new StringContent(jsonData, System.Text.Encoding.UTF8, "application/json");
+			using var content = new StringContent(jsonData, System.Text.Encoding.UTF8, "application/json");
 
 			var result = await httpClient.PostAsync(uri, content);
 			response = result;
