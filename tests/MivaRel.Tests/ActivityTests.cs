@@ -103,4 +103,36 @@ public class ActivityTests : BunitContext
 		cut.WaitForText(Constants.SessionTerminated);
 		Assert.Equal("[]", remote.Get("Session"));
 	}
+
+	[Fact]
+	public void Terminate_GoesToTheFirstServerWhenTwoListTheSameProcessId()
+	{
+		using var remote = new RemoteServer();
+		remote.Client.PostAsync("Server/Start", null).GetAwaiter().GetResult();
+		using var mirror = new FixedServer(new() { ["/api/Session"] = remote.Get("Session"), ["/api/Server/Status"] = "true" });
+		var cut = RenderActivity("localhost", FixedServer.Host);
+
+		// Checking the session of the first server checks the one with its process id on the second.
+		cut.SetValue(".lsrm-activity-table-body tbody input", true);
+		cut.ClickButton("Terminate");
+		cut.WaitForText(Constants.SessionTerminated);
+		Assert.Equal("[]", remote.Get("Session"));
+		Assert.DoesNotContain(mirror.Requests, request => request.StartsWith("POST"));
+	}
+
+	[Fact]
+	public void LeavingThePage_StopsThePolling()
+	{
+		using var server = new FixedServer(new() { ["/api/Session"] = "[]", ["/api/Server/Status"] = "false" });
+		var app = TestApp.Create(false, FixedServer.Host);
+		app.Services.GetRequiredService<AppConfig>().RefreshSeconds = 1;
+		var cut = this.RenderAt(app, "/Activity");
+		cut.WaitForAssertion(() => Assert.True(server.Requests.Count(request => request.EndsWith("/api/Session")) >= 2), TimeSpan.FromSeconds(10));
+
+		Services.GetRequiredService<Microsoft.AspNetCore.Components.NavigationManager>().NavigateTo("/About");
+		Thread.Sleep(1500);
+		var polled = server.Requests.Count;
+		Thread.Sleep(2500);
+		Assert.Equal(polled, server.Requests.Count);
+	}
 }

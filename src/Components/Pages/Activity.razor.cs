@@ -15,7 +15,7 @@ namespace MivaRel.Components.Pages
 	/// and terminate requests to the selected one.
 	/// </summary>
 	[Route("/Activity")]
-	public class Activity : ComponentBase
+	public class Activity : ComponentBase, IDisposable
 	{
 
 		[Inject]
@@ -39,6 +39,8 @@ namespace MivaRel.Components.Pages
 		/// render.
 		/// </summary>
 		private bool isProcessing = false;
+
+		private System.Timers.Timer timer;
 
 		private const string ServerFailureMessage = "The remote server failed to respond.  Please check that Lotspec Remote Manager is running properly on the remote server.";
 
@@ -325,7 +327,7 @@ namespace MivaRel.Components.Pages
 				iTimer = appConfig.RefreshSeconds * 1000;
 			}
 			
-			System.Timers.Timer timer = new System.Timers.Timer(iTimer);
+			timer = new System.Timers.Timer(iTimer);
 
 			// Elapsed runs on a thread-pool thread, which is why LoadServerActivity switches back
 			// with InvokeAsync before touching serverList. With AutoReset the timer fires every
@@ -336,6 +338,14 @@ namespace MivaRel.Components.Pages
 			};
 			timer.AutoReset = true;
 			timer.Enabled = true;
+		}
+
+		/// <summary>
+		/// Blazor disposes the page when the user navigates away; the timer stops polling with it.
+		/// </summary>
+		public void Dispose()
+		{
+			timer?.Dispose();
 		}
 
 		/// <summary>
@@ -382,7 +392,7 @@ namespace MivaRel.Components.Pages
 						//Set Processing Icon showing we are reaching out to the server to get the data
 						isProcessing = true;
 
-						HttpClient sharedClient = new HttpClient();
+						using HttpClient sharedClient = new HttpClient();
 						sharedClient.Timeout = TimeSpan.FromSeconds(30);
 
 						// Each configured server name is used as the host, always over http on
@@ -415,7 +425,7 @@ namespace MivaRel.Components.Pages
 						{
 							isProcessing = true;
 
-							HttpClient newClient = new HttpClient();
+							using HttpClient newClient = new HttpClient();
 							newClient.Timeout = TimeSpan.FromSeconds(30);
 							Uri serverStatus = new Uri(string.Format("http://{0}:9000/api/Server/Status", server.ServerName));
 
@@ -522,7 +532,7 @@ namespace MivaRel.Components.Pages
 							if (session.isSelected == true || appConfig.SelectedSession == session.ProcessId.ToString())
 							{
 								retSession = session;
-								break;
+								return retSession;
 							}
 						}
 					}
@@ -568,7 +578,7 @@ namespace MivaRel.Components.Pages
 
 		private async Task StartServer(ServerActivity server)
 		{
-			var sharedClient = new HttpClient();
+			using var sharedClient = new HttpClient();
 			Uri uri = new Uri(string.Format("http://{0}:9000/api/Server/Start", server.ServerName));
 			// "{{ }}" passed through string.Format yields "{ }", an empty JSON object as the
 			// request body.
@@ -578,7 +588,7 @@ namespace MivaRel.Components.Pages
 
 		private async Task StopServer(ServerActivity server)
 		{
-			var sharedClient = new HttpClient();
+			using var sharedClient = new HttpClient();
 			Uri uri = new Uri(string.Format("http://{0}:9000/api/Server/Stop", server.ServerName));
 			var content = new StringContent(string.Format("{{ }}"), System.Text.Encoding.UTF8, "application/json");
 			response = await sharedClient.PostAsync(uri, content);
@@ -586,7 +596,7 @@ namespace MivaRel.Components.Pages
 
 		private async Task RestartServer(ServerActivity server)
 		{
-			var sharedClient = new HttpClient();
+			using var sharedClient = new HttpClient();
 			Uri uri = new Uri(string.Format("http://{0}:9000/api/Server/Restart", server.ServerName));
 			var content = new StringContent(string.Format("{{ }}"), System.Text.Encoding.UTF8, "application/json");
 			response = await sharedClient.PostAsync(uri, content);
@@ -594,7 +604,7 @@ namespace MivaRel.Components.Pages
 
 		private async Task TerminateSession(SessionActivity session)
 		{
-			var sharedClient = new HttpClient();
+			using var sharedClient = new HttpClient();
 			Uri uri = new Uri(string.Format("http://{0}:9000/api/Session/Terminate", session.ServerName));
 			// The body looks like { "ProcessId":"1234" }, with the id sent as a JSON string.
 			var content = new StringContent(string.Format(" {{ \"ProcessId\":\"{0}\" }} ", session.ProcessId), System.Text.Encoding.UTF8, "application/json");
