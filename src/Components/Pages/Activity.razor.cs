@@ -531,8 +531,7 @@ namespace MivaRel.Components.Pages
 							//If the session is selected or there was a stored selection from refresh
 							if (session.isSelected == true || appConfig.SelectedSession == session.ProcessId.ToString())
 							{
-								retSession = session;
-								return retSession;
+								return session;
 							}
 						}
 					}
