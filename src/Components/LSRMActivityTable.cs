@@ -28,8 +28,7 @@ public class LSRMActivityTable : ComponentBase
 	protected override void BuildRenderTree(RenderTreeBuilder __builder)
 	{
 		// An empty list renders only the trailing style and script blocks.
-		List<ServerActivity> serverList2 = serverList;
-		foreach (ServerActivity itemServer in serverList2)
+		foreach (ServerActivity itemServer in serverList)
 		{
 			__builder.OpenElement(0, "div");
 			__builder.AddAttribute(1, "class", "lsrm-activity-table");
@@ -62,27 +61,27 @@ public class LSRMActivityTable : ComponentBase
 			{
 				__builder.OpenComponent<Radzen.Blazor.RadzenBadge>(19);
 				__builder.AddComponentParameter(20, "class", "lsrm-activity-badge");
-				__builder.AddComponentParameter(21, "BadgeStyle", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Radzen.BadgeStyle>(global::Radzen.BadgeStyle.Danger));
-				__builder.AddComponentParameter(22, "IsPill", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
-				__builder.AddComponentParameter(23, "Text", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(itemServer.ServerStatus));
+				__builder.AddComponentParameter(21, "BadgeStyle", Radzen.BadgeStyle.Danger);
+				__builder.AddComponentParameter(22, "IsPill", true);
+				__builder.AddComponentParameter(23, "Text", itemServer.ServerStatus);
 				__builder.CloseComponent();
 			}
 			else if (itemServer.ServerStatus == "Stopped")
 			{
 				__builder.OpenComponent<Radzen.Blazor.RadzenBadge>(24);
 				__builder.AddComponentParameter(25, "class", "lsrm-activity-badge");
-				__builder.AddComponentParameter(26, "BadgeStyle", (object)Radzen.BadgeStyle.Warning);
-				__builder.AddComponentParameter(27, "IsPill", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
-				__builder.AddComponentParameter(28, "Text", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(itemServer.ServerStatus));
+				__builder.AddComponentParameter(26, "BadgeStyle", Radzen.BadgeStyle.Warning);
+				__builder.AddComponentParameter(27, "IsPill", true);
+				__builder.AddComponentParameter(28, "Text", itemServer.ServerStatus);
 				__builder.CloseComponent();
 			}
 			else
 			{
 				__builder.OpenComponent<Radzen.Blazor.RadzenBadge>(29);
 				__builder.AddComponentParameter(30, "class", "lsrm-activity-badge");
-				__builder.AddComponentParameter(31, "BadgeStyle", (object)Radzen.BadgeStyle.Primary);
-				__builder.AddComponentParameter(32, "IsPill", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
-				__builder.AddComponentParameter(33, "Text", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(itemServer.ServerStatus));
+				__builder.AddComponentParameter(31, "BadgeStyle", Radzen.BadgeStyle.Primary);
+				__builder.AddComponentParameter(32, "IsPill", true);
+				__builder.AddComponentParameter(33, "Text", itemServer.ServerStatus);
 				__builder.CloseComponent();
 			}
 			__builder.CloseElement();
@@ -136,19 +135,19 @@ public class LSRMActivityTable : ComponentBase
 					{
 						__builder.OpenComponent<Radzen.Blazor.RadzenBadge>(59);
 						__builder.AddComponentParameter(60, "class", "lsrm-activity-badge");
-						__builder.AddComponentParameter(61, "BadgeStyle", (object)Radzen.BadgeStyle.Primary);
-						__builder.AddComponentParameter(62, "IsPill", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
-						__builder.AddComponentParameter(63, "Text", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(itemSession.Status));
+						__builder.AddComponentParameter(61, "BadgeStyle", Radzen.BadgeStyle.Primary);
+						__builder.AddComponentParameter(62, "IsPill", true);
+						__builder.AddComponentParameter(63, "Text", itemSession.Status);
 						__builder.CloseComponent();
 					}
 					else
 					{
 						__builder.OpenComponent<Radzen.Blazor.RadzenBadge>(64);
 						__builder.AddComponentParameter(65, "class", "lsrm-activity-badge");
-						__builder.AddComponentParameter(66, "BadgeStyle", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Radzen.BadgeStyle>(global::Radzen.BadgeStyle.Secondary));
-						__builder.AddComponentParameter(67, "Shade", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Radzen.Shade>(global::Radzen.Shade.Dark));
-						__builder.AddComponentParameter(68, "IsPill", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
-						__builder.AddComponentParameter(69, "Text", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(itemSession.Status));
+						__builder.AddComponentParameter(66, "BadgeStyle", Radzen.BadgeStyle.Secondary);
+						__builder.AddComponentParameter(67, "Shade", Radzen.Shade.Dark);
+						__builder.AddComponentParameter(68, "IsPill", true);
+						__builder.AddComponentParameter(69, "Text", itemSession.Status);
 						__builder.CloseComponent();
 					}
 					__builder.CloseElement();
@@ -211,12 +210,12 @@ public class LSRMActivityTable : ComponentBase
 			}
 			StateHasChanged();
 		}
-		catch (Exception e2)
+		catch (Exception ex)
 		{
 			// A failure partway stops the loop without rethrowing. Servers already visited keep
 			// their new state.
-			global::System.Console.WriteLine(e2.Message);
-			LotSpec.Logging.LogService._logger.LogError("OnServerCheckboxChanged", e2);
+			Console.WriteLine(ex.Message);
+			LotSpec.Logging.LogService._logger.LogError("OnServerCheckboxChanged", ex);
 		}
 	}
 
@@ -260,10 +259,10 @@ public class LSRMActivityTable : ComponentBase
 			}
 			StateHasChanged();
 		}
-		catch (Exception e2)
+		catch (Exception ex)
 		{
-			global::System.Console.WriteLine(e2.Message);
-			LotSpec.Logging.LogService._logger.LogError("OnSessionCheckboxChanged", e2);
+			Console.WriteLine(ex.Message);
+			LotSpec.Logging.LogService._logger.LogError("OnSessionCheckboxChanged", ex);
 		}
 	}
 
@@ -294,7 +293,7 @@ public class LSRMActivityTable : ComponentBase
 		}
 		catch (Exception e)
 		{
-			global::System.Console.WriteLine(e.Message);
+			Console.WriteLine(e.Message);
 			LotSpec.Logging.LogService._logger.LogError("GetSelectedSession", e);
 		}
 		return result;
