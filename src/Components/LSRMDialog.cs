@@ -1,5 +1,7 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Web;
+using System.Linq.Expressions;
 using Radzen;
 
 namespace MivaRel.Components;
@@ -42,9 +44,9 @@ public class LSRMDialog : ComponentBase
 			// Two-way binding: ValueChanged writes typed text back to TextEntry, and
 			// ValueExpression identifies the bound property.
 			__builder.OpenComponent<Microsoft.AspNetCore.Components.Forms.InputText>(3);
-			__builder.AddComponentParameter(4, "Value", (object?)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(TextEntry));
-			__builder.AddComponentParameter(5, "ValueChanged", (object?)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<string>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => TextEntry = __value, TextEntry))));
-			__builder.AddComponentParameter(6, "ValueExpression", (object?)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Linq.Expressions.Expression<global::System.Func<string>>>(() => TextEntry));
+			__builder.AddComponentParameter(4, "Value", TextEntry);
+			__builder.AddComponentParameter(5, "ValueChanged", EventCallback.Factory.Create<string>(this, value => TextEntry = value));
+			__builder.AddComponentParameter(6, "ValueExpression", (Expression<Func<string>>)(() => TextEntry));
 			__builder.CloseComponent();
 		}
 		__builder.OpenElement(7, "div");
@@ -55,7 +57,7 @@ public class LSRMDialog : ComponentBase
 		{
 			__builder.OpenElement(9, "button");
 			__builder.AddAttribute(10, "class", "lsrm-button");
-			__builder.AddAttribute<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(11, "onclick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, DoContinue));
+			__builder.AddAttribute(11, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, DoContinue));
 			__builder.AddContent(12, "OK");
 			__builder.CloseElement();
 		}
@@ -63,13 +65,13 @@ public class LSRMDialog : ComponentBase
 		{
 			__builder.OpenElement(13, "button");
 			__builder.AddAttribute(14, "class", "lsrm-button");
-			__builder.AddAttribute<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(15, "onclick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, DoCancel));
+			__builder.AddAttribute(15, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, DoCancel));
 			__builder.AddContent(16, "Cancel");
 			__builder.CloseElement();
 			__builder.AddMarkupContent(17, "\r\n\t\t\t");
 			__builder.OpenElement(18, "button");
 			__builder.AddAttribute(19, "class", "lsrm-button");
-			__builder.AddAttribute<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(20, "onclick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, DoContinue));
+			__builder.AddAttribute(20, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, DoContinue));
 			__builder.AddContent(21, "Continue");
 			__builder.CloseElement();
 		}
