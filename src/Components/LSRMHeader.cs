@@ -26,28 +26,28 @@ public class LSRMHeader : ComponentBase
 		__builder.AddComponentParameter(7, "class", "nav-link");
 		// The leading slash makes the link resolve from the site root, whatever page is current.
 		__builder.AddComponentParameter(8, "href", "/Activity");
-		__builder.AddAttribute(9, "ChildContent", (RenderFragment)delegate(RenderTreeBuilder __builder2)
+		__builder.AddAttribute(9, "ChildContent", (RenderFragment)(linkBuilder =>
 		{
-			__builder2.AddMarkupContent(10, "\r\n\t\t\tHome\r\n\t\t");
-		});
+			linkBuilder.AddMarkupContent(10, "\r\n\t\t\tHome\r\n\t\t");
+		}));
 		__builder.CloseComponent();
 		__builder.AddMarkupContent(11, "\r\n\t\t");
 		__builder.OpenComponent<NavLink>(12);
 		__builder.AddComponentParameter(13, "class", "nav-link");
 		__builder.AddComponentParameter(14, "href", "/Settings");
-		__builder.AddAttribute(15, "ChildContent", (RenderFragment)delegate(RenderTreeBuilder __builder2)
+		__builder.AddAttribute(15, "ChildContent", (RenderFragment)(linkBuilder =>
 		{
-			__builder2.AddMarkupContent(16, "\r\n\t\t\tSettings\r\n\t\t");
-		});
+			linkBuilder.AddMarkupContent(16, "\r\n\t\t\tSettings\r\n\t\t");
+		}));
 		__builder.CloseComponent();
 		__builder.AddMarkupContent(17, "\r\n\t\t");
 		__builder.OpenComponent<NavLink>(18);
 		__builder.AddComponentParameter(19, "class", "nav-link");
 		__builder.AddComponentParameter(20, "href", "/About");
-		__builder.AddAttribute(21, "ChildContent", (RenderFragment)delegate(RenderTreeBuilder __builder2)
+		__builder.AddAttribute(21, "ChildContent", (RenderFragment)(linkBuilder =>
 		{
-			__builder2.AddMarkupContent(22, "\r\n\t\t\tAbout\r\n\t\t");
-		});
+			linkBuilder.AddMarkupContent(22, "\r\n\t\t\tAbout\r\n\t\t");
+		}));
 		__builder.CloseComponent();
 		__builder.CloseElement();
 		__builder.CloseElement();
