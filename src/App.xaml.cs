@@ -34,7 +34,7 @@ namespace MivaRel
                 // reads.
                 LotSpec.Logging.LogService.Initialize(new ConfigurationBuilder()
                     .SetBasePath(Constants.SettingsDirectory)
-                    .AddJsonFile("appsettings.json", optional: false, reloadOnChange: true)
+                    .AddJsonFile(Constants.SettingsFile, optional: false, reloadOnChange: true)
                     .Build(),
                     SettingsDirectory,
                     applicationName,

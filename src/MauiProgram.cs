@@ -31,7 +31,7 @@ namespace MivaRel
                 #region AppSettings.json:
                 var configBuilder = new ConfigurationBuilder()
                     .SetBasePath(Constants.SettingsDirectory)
-                    .AddJsonFile("appsettings.json", optional: false, reloadOnChange: true);
+                    .AddJsonFile(Constants.SettingsFile, optional: false, reloadOnChange: true);
 
                 var config = configBuilder.Build();
 

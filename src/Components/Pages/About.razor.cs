@@ -118,7 +118,7 @@ namespace MivaRel.Components.Pages
 		/// Plain concatenation, so SettingsDirectory has to end with a path separator for the file
 		/// name to join correctly.
 		/// </summary>
-		private string ConfigLocation = Models.Constants.SettingsDirectory + "appsettings.json";
+		private string ConfigLocation = Models.Constants.SettingsDirectory + Models.Constants.SettingsFile;
 
 		/// <summary>
 		/// Process.Start returns once notepad.exe is launched and does not wait for the editor to

@@ -42,8 +42,6 @@ namespace MivaRel.Components.Pages
 
 		private System.Timers.Timer timer;
 
-		private const string ServerFailureMessage = "The remote server failed to respond.  Please check that Lotspec Remote Manager is running properly on the remote server.";
-
 		private const string PageStyle =
 			"<style>\r\n" +
 			"\t.lsrm-page-div {\r\n\t\tmin-width: 500px;\r\n\t}\r\n\r\n" +
@@ -68,7 +66,7 @@ namespace MivaRel.Components.Pages
 
 			builder.OpenElement(7, "td");
 			builder.OpenElement(8, "button");
-			builder.AddAttribute(9, "title", "Starts processing on the selected server if currently stopped");
+			builder.AddAttribute(9, "title", Constants.StartButtonText);
 			builder.AddAttribute(10, "class", "lsrm-button");
 			builder.AddAttribute(11, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, DoStart));
 			builder.AddMarkupContent(12, "<span class=\"material-icons lsrm-small-icon\">directions_walk</span>Start");
@@ -78,7 +76,7 @@ namespace MivaRel.Components.Pages
 
 			builder.OpenElement(14, "td");
 			builder.OpenElement(15, "button");
-			builder.AddAttribute(16, "title", "Halts all processing on the selected server");
+			builder.AddAttribute(16, "title", Constants.StopButtonText);
 			builder.AddAttribute(17, "class", "lsrm-button");
 			builder.AddAttribute(18, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, DoStop));
 			builder.AddMarkupContent(19, "<span class=\"material-icons lsrm-small-icon\">back_hand</span>Stop");
@@ -88,7 +86,7 @@ namespace MivaRel.Components.Pages
 
 			builder.OpenElement(21, "td");
 			builder.OpenElement(22, "button");
-			builder.AddAttribute(23, "title", "Restart the selected server, may take some time");
+			builder.AddAttribute(23, "title", Constants.RestartButtonText);
 			builder.AddAttribute(24, "class", "lsrm-button");
 			builder.AddAttribute(25, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, DoRestart));
 			builder.AddMarkupContent(26, "<span class=\"material-icons lsrm-small-icon\">restart_alt</span>Restart");
@@ -98,7 +96,7 @@ namespace MivaRel.Components.Pages
 
 			builder.OpenElement(28, "td");
 			builder.OpenElement(29, "button");
-			builder.AddAttribute(30, "title", "Terminate the selected session");
+			builder.AddAttribute(30, "title", Constants.TerminateButtonText);
 			builder.AddAttribute(31, "class", "lsrm-button");
 			builder.AddAttribute(32, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, DoTerminate));
 			builder.AddMarkupContent(33, "<span class=\"material-icons lsrm-small-icon\">block</span>Terminate");
@@ -256,11 +254,11 @@ namespace MivaRel.Components.Pages
 			catch (Exception oEx)
 			{
 				// statusMessage keeps the exception text, but the user is only shown the fixed
-				// ServerFailureMessage.
+				// ServerConnectionError.
 				statusMessage = oEx.Message;
 
 				//Show Server Communication Notification
-				lsrmNotification.ShowErrorNotification(ServerFailureMessage);
+				lsrmNotification.ShowErrorNotification(Constants.ServerConnectionError);
 				LogService._logger.LogError("DoServerAction", oEx);
 			}
 
@@ -274,7 +272,7 @@ namespace MivaRel.Components.Pages
 
 				if (selectedSession == null || selectedSession.ProcessName == "")
 				{
-					lsrmNotification.ShowWarningNotification("Please select a session to terminate");
+					lsrmNotification.ShowWarningNotification(Constants.SessionSelectionTerminationWarning);
 					return;
 				}
 
@@ -282,12 +280,12 @@ namespace MivaRel.Components.Pages
 
 				if (response.IsSuccessStatusCode)
 				{
-					lsrmNotification.ShowInfoNotification("Session terminated successfully");
+					lsrmNotification.ShowInfoNotification(Constants.SessionTerminated);
 
 				}
 				else
 				{
-					lsrmNotification.ShowErrorNotification("Session failed to terminate");
+					lsrmNotification.ShowErrorNotification(Constants.SessionTerminatedFailure);
 
 				}
 			}
@@ -306,7 +304,7 @@ namespace MivaRel.Components.Pages
 				}
 
 				//Show Server Communication Notification
-				lsrmNotification.ShowErrorNotification(ServerFailureMessage);
+				lsrmNotification.ShowErrorNotification(Constants.ServerConnectionError);
 			}
 
 		isProcessing = false;

@@ -31,7 +31,7 @@ namespace MivaRel.Components.Pages
 			builder.AddMarkupContent(2, "<div class=\"lsrm-settings-header\">\r\n\t\tManage Settings\r\n\t</div>\r\n\t");
 			builder.OpenElement(3, "div");
 			builder.AddAttribute(4, "class", "lsrm-description-div");
-			builder.AddContent(5, "Begin by choosing the number of servers you wish to configure.More servers can handle more sessions.");
+			builder.AddContent(5, Constants.ManageSettingsDesc);
 			builder.CloseElement();
 			builder.AddMarkupContent(6, "\r\n\r\n\r\n\t");
 
@@ -81,7 +81,7 @@ namespace MivaRel.Components.Pages
 						else
 						{
 							itemBuilder.OpenElement(33, "p");
-							itemBuilder.AddContent(34, "Server settings failed to load...");
+							itemBuilder.AddContent(34, Constants.ServerFailedToLoad);
 							itemBuilder.CloseElement();
 						}
 					}));
@@ -96,21 +96,21 @@ namespace MivaRel.Components.Pages
 			builder.AddAttribute(37, "class", "lsrm-settings-buttons-div");
 			builder.OpenElement(38, "button");
 			builder.AddAttribute(39, "class", "lsrm-button");
-			builder.AddAttribute(40, "title", "Remove the current server from this client.  Remote will still run on the server.");
+			builder.AddAttribute(40, "title", Constants.RemoveServerButtonText);
 			builder.AddAttribute(41, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, DoRemoveServer));
 			builder.AddContent(42, "Remove Server");
 			builder.CloseElement();
 			builder.AddMarkupContent(43, "\r\n\t\t");
 			builder.OpenElement(44, "button");
 			builder.AddAttribute(45, "class", "lsrm-button");
-			builder.AddAttribute(46, "title", "Cancel current server changes and reload server data.");
+			builder.AddAttribute(46, "title", Constants.CancelButtonText);
 			builder.AddAttribute(47, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, DoCancel));
 			builder.AddContent(48, "Cancel Changes");
 			builder.CloseElement();
 			builder.AddMarkupContent(49, "\r\n\t\t");
 			builder.OpenElement(50, "button");
 			builder.AddAttribute(51, "class", "lsrm-button");
-			builder.AddAttribute(52, "title", "Save the current server changes to the remote server.");
+			builder.AddAttribute(52, "title", Constants.SaveButtonText);
 			builder.AddAttribute(53, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, DoSave));
 			builder.AddContent(54, "Save Changes");
 			builder.CloseElement();
@@ -132,12 +132,12 @@ namespace MivaRel.Components.Pages
 				var server = GetSelectedServer();
 				if (server == null || server.ServerName == "")
 				{
-					lsrmNotification.ShowWarningNotification("The current server could not be identified.");
+					lsrmNotification.ShowWarningNotification(Constants.ServerNotIdentified);
 					return;
 				}
 				if (!server.ServerLoaded())
 				{
-					lsrmNotification.ShowWarningNotification("The current server does not have setting information to save.");
+					lsrmNotification.ShowWarningNotification(Constants.ServerNotLoaded);
 					return;
 				}
 
@@ -146,16 +146,16 @@ namespace MivaRel.Components.Pages
 
 				if (server.MaxDarkTime == "" || int.Parse(server.MaxDarkTime) <= 0)
 				{
-					lsrmNotification.ShowErrorNotification("The value for 'Max Server Dark Time' is invalid. Please enter a number greater than 0.");
+					lsrmNotification.ShowErrorNotification(Constants.MaxDarkTimeError);
 					return;
 				}
 
 
 				await SaveServerSettings(server);
 				if(response.IsSuccessStatusCode)
-					lsrmNotification.ShowInfoNotification("Server settings successfully updated.");
+					lsrmNotification.ShowInfoNotification(Constants.ServerSettingsUpdated);
 				else
-					lsrmNotification.ShowErrorNotification("Server settings not updated: " + response.ReasonPhrase);
+					lsrmNotification.ShowErrorNotification(Constants.ServerSettingsNotUpdated + response.ReasonPhrase);
 				return;
 			}
 			catch (Exception ex)
@@ -175,7 +175,7 @@ namespace MivaRel.Components.Pages
 
 			if(server.ExecFile == "")
 			{
-				lsrmNotification.ShowErrorNotification("The Executable File Path is required. Please provide the path and try again.");
+				lsrmNotification.ShowErrorNotification(Constants.ExecutableFileTextMissingError);
 				return false;
 			}
 
@@ -186,10 +186,10 @@ namespace MivaRel.Components.Pages
 				switch(serverType)
 				{
 					case "autocad":
-						lsrmNotification.ShowErrorNotification("The Executable File Path must include the platform name 'AutoCAD'. Please ensure the path contains 'AutoCAD' and try again.");
+						lsrmNotification.ShowErrorNotification(Constants.ExecutableFileTextMissingAutocadError);
 						break;
 					case "revit":
-						lsrmNotification.ShowErrorNotification("The Executable File Path must include the platform name 'Revit'. Please ensure the path contains 'Revit' and try again.");
+						lsrmNotification.ShowErrorNotification(Constants.ExecutableFileTextMissingRevitError);
 						break;
 				}
 				return false;
@@ -217,7 +217,7 @@ namespace MivaRel.Components.Pages
 		{
 			try
 			{
-				var msg = "Please enter the name of the server you want to add."; 
+				var msg = Constants.ServerAdditionPrompt; 
 				var result = await DialogService.OpenAsync<LSRMDialog>("Information",new Dictionary<string, object>() { { "Message", msg }, { "ShowTextEntry", true } });
 
 				if (result!=null && result != "")
@@ -225,7 +225,7 @@ namespace MivaRel.Components.Pages
 					result = result.Replace(" ", "");
 					if (serverList.Any(obj => obj.ServerName.ToLower() == result.ToLower()))
 					{
-						lsrmNotification.ShowWarningNotification("Server already added to the list.");
+						lsrmNotification.ShowWarningNotification(Constants.ServerExistsWarning);
 						return;
 					}
 
@@ -239,12 +239,12 @@ namespace MivaRel.Components.Pages
                     appConfig.ServerList.Add(result);
 					appConfig.SaveConfig();
 
-                    lsrmNotification.ShowInfoNotification("Server added to client");
+                    lsrmNotification.ShowInfoNotification(Constants.ServerAdded);
 					await LoadServerSettings();
 					StateHasChanged();
 					return;
 				}
-				lsrmNotification.ShowWarningNotification("Server not provided");
+				lsrmNotification.ShowWarningNotification(Constants.ServerNotProvided);
 				return;
 			}
 			catch (Exception ex)
@@ -264,11 +264,11 @@ namespace MivaRel.Components.Pages
 
 				if (server == null)
 				{
-					lsrmNotification.ShowWarningNotification("Server not provided");
+					lsrmNotification.ShowWarningNotification(Constants.ServerNotProvided);
 					return;
 				}
 
-				var msg = string.Format("Are you sure you want to delete the server : {0}?",server.ServerName); //warning level
+				var msg = string.Format(Constants.RemoveServerValidation,server.ServerName); //warning level
 				var result = await DialogService.OpenAsync<LSRMDialog>("Warning",new Dictionary<string, object>() { { "Message", msg } });
 
 				if (result == true)
@@ -276,13 +276,13 @@ namespace MivaRel.Components.Pages
 					serverList.RemoveAt(selectedTab);
 					appConfig.ServerList.RemoveAt(selectedTab);
 					appConfig.SaveConfig();
-					lsrmNotification.ShowInfoNotification("Server removed from client");
+					lsrmNotification.ShowInfoNotification(Constants.ServerRemoved);
 					selectedTab = 0;
 					await LoadServerSettings();
 					StateHasChanged();
 					return;
 				}
-				lsrmNotification.ShowInfoNotification("Remove Server cancelled");
+				lsrmNotification.ShowInfoNotification(Constants.ServerRemoveCancelled);
 				return;
 			}
 			catch (Exception ex)
