@@ -330,7 +330,7 @@ namespace MivaRel.Components.Pages
 						else { 
 							isProcessing = true;
 
-							using var httpClient = new System.Net.Http.HttpClient();
+							using var httpClient = new HttpClient();
 							httpClient.Timeout = TimeSpan.FromSeconds(30); //give plenty of time
 
 							var uri = new Uri($"http://{server}:9000/api/Setting");
@@ -338,7 +338,7 @@ namespace MivaRel.Components.Pages
 							
 							isProcessing = false;
 						}
-						var serverSettings = System.Text.Json.JsonSerializer.Deserialize<ServerSettings>(response);
+						var serverSettings = JsonSerializer.Deserialize<ServerSettings>(response);
 						if (serverSettings != null)
 						{
 							serverSettings.FormatForDisplay();
@@ -391,8 +391,7 @@ namespace MivaRel.Components.Pages
 
 			using var content = new StringContent(jsonData, System.Text.Encoding.UTF8, "application/json");
 
-			var result = await httpClient.PostAsync(uri, content);
-			response = result;
+			response = await httpClient.PostAsync(uri, content);
 		}
 
 		private string GetDummyServerSettings(string serverName)
