@@ -14,12 +14,12 @@ public class Routes : ComponentBase
 	{
 		__builder.OpenComponent<Router>(0);
 		__builder.AddComponentParameter(1, "AppAssembly", typeof(Routes).Assembly);
-		__builder.AddComponentParameter(2, "Found", (RenderFragment<RouteData>)(routeData => __builder2 =>
+		__builder.AddComponentParameter(2, "Found", (RenderFragment<RouteData>)(routeData => viewBuilder =>
 		{
-			__builder2.OpenComponent<RouteView>(3);
-			__builder2.AddComponentParameter(4, "RouteData", routeData);
-			__builder2.AddComponentParameter(5, "DefaultLayout", typeof(MainLayout));
-			__builder2.CloseComponent();
+			viewBuilder.OpenComponent<RouteView>(3);
+			viewBuilder.AddComponentParameter(4, "RouteData", routeData);
+			viewBuilder.AddComponentParameter(5, "DefaultLayout", typeof(MainLayout));
+			viewBuilder.CloseComponent();
 		}));
 		__builder.CloseComponent();
 	}
