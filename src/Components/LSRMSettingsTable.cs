@@ -30,43 +30,21 @@ public class LSRMSettingsTable : ComponentBase
 	[Inject]
 	private DialogService DialogService { get; set; }
 
-	/// <summary>
-	/// Each row is built inside its own region, so the rows share the sequence numbers of
-	/// AddDropDownRow and AddTextRow without clashing.
-	/// </summary>
 	protected override void BuildRenderTree(RenderTreeBuilder __builder)
 	{
 		__builder.OpenElement(0, "table");
 		__builder.AddAttribute(1, "class", "lsrm-settings-table");
 		__builder.OpenElement(2, "tbody");
 
-		__builder.OpenRegion(3);
-		AddDropDownRow(__builder, "Server Type", serverTypes, "Id", data.ServerTypeId, value => data.ServerTypeId = value);
-		__builder.CloseRegion();
-		__builder.OpenRegion(4);
-		AddDropDownRow(__builder, "Session Count", sessionCounts, "Count", data.SessionCountId, value => data.SessionCountId = value);
-		__builder.CloseRegion();
-		__builder.OpenRegion(5);
-		AddTextRow(__builder, "Dispatch Queue", Constants.DispatchQueueText, data.QueueName, value => data.QueueName = value, Constants.QueueChangeWarning);
-		__builder.CloseRegion();
-		__builder.OpenRegion(6);
-		AddTextRow(__builder, "Startup Arguments", Constants.StartupArgumentsText, data.StartUpArg, value => data.StartUpArg = value, Constants.StartupArgChangeWarning);
-		__builder.CloseRegion();
-		__builder.OpenRegion(7);
-		AddTextRow(__builder, "Executable File", Constants.ExecutableFileText, data.ExecFile, value => data.ExecFile = value, null);
-		__builder.CloseRegion();
-		__builder.OpenRegion(8);
-		AddTextRow(__builder, "Max Failed Jobs", Constants.MaxFailedText, data.MaxFailedJobs, value => data.MaxFailedJobs = value, null);
-		__builder.CloseRegion();
-		__builder.OpenRegion(9);
-		AddTextRow(__builder, "Startup Time", Constants.StartupTimeText, data.StartupTime, value => data.StartupTime = value, null);
-		__builder.CloseRegion();
-		__builder.OpenRegion(10);
-		AddTextRow(__builder, "Max Server Dark Time", Constants.MaxServerDarkText, data.MaxDarkTime, value => data.MaxDarkTime = value, null);
-		__builder.CloseRegion();
-		__builder.OpenRegion(11);
-		AddTextRow(__builder, "Refresh Interval", Constants.RefreshIntervalText, data.RefreshInterval, value => data.RefreshInterval = value, null);
-		__builder.CloseRegion();
+		AddDropDownRow(__builder, 3, "Server Type", serverTypes, "Id", data.ServerTypeId, value => data.ServerTypeId = value);
+		AddDropDownRow(__builder, 4, "Session Count", sessionCounts, "Count", data.SessionCountId, value => data.SessionCountId = value);
+		AddTextRow(__builder, 5, "Dispatch Queue", Constants.DispatchQueueText, data.QueueName, value => data.QueueName = value, Constants.QueueChangeWarning);
+		AddTextRow(__builder, 6, "Startup Arguments", Constants.StartupArgumentsText, data.StartUpArg, value => data.StartUpArg = value, Constants.StartupArgChangeWarning);
+		AddTextRow(__builder, 7, "Executable File", Constants.ExecutableFileText, data.ExecFile, value => data.ExecFile = value, null);
+		AddTextRow(__builder, 8, "Max Failed Jobs", Constants.MaxFailedText, data.MaxFailedJobs, value => data.MaxFailedJobs = value, null);
+		AddTextRow(__builder, 9, "Startup Time", Constants.StartupTimeText, data.StartupTime, value => data.StartupTime = value, null);
+		AddTextRow(__builder, 10, "Max Server Dark Time", Constants.MaxServerDarkText, data.MaxDarkTime, value => data.MaxDarkTime = value, null);
+		AddTextRow(__builder, 11, "Refresh Interval", Constants.RefreshIntervalText, data.RefreshInterval, value => data.RefreshInterval = value, null);
 
 		__builder.CloseElement();
 		__builder.CloseElement();
@@ -75,10 +53,12 @@ public class LSRMSettingsTable : ComponentBase
 	}
 
 	/// <summary>
-	/// A label and a drop-down over items whose valueProperty is bound to one setting.
+	/// A label and a drop-down over items whose valueProperty is bound to one setting. Each row is
+	/// a region at sequence, so the rows share the sequence numbers inside it without clashing.
 	/// </summary>
-	private void AddDropDownRow(RenderTreeBuilder __builder, string label, object items, string valueProperty, int value, Action<int> setValue)
+	private void AddDropDownRow(RenderTreeBuilder __builder, int sequence, string label, object items, string valueProperty, int value, Action<int> setValue)
 	{
+		__builder.OpenRegion(sequence);
 		__builder.OpenElement(0, "tr");
 		__builder.OpenElement(1, "td");
 		__builder.AddContent(2, label);
@@ -93,14 +73,17 @@ public class LSRMSettingsTable : ComponentBase
 		__builder.CloseComponent();
 		__builder.CloseElement();
 		__builder.CloseElement();
+		__builder.CloseRegion();
 	}
 
 	/// <summary>
 	/// A label, a text box bound to one setting, and the setting's text as the row's title. With a
-	/// changeWarning, every change opens an OK-only dialog with it.
+	/// changeWarning, every change opens an OK-only dialog with it. The row is a region at sequence,
+	/// as in AddDropDownRow.
 	/// </summary>
-	private void AddTextRow(RenderTreeBuilder __builder, string label, string title, string value, Action<string> setValue, string changeWarning)
+	private void AddTextRow(RenderTreeBuilder __builder, int sequence, string label, string title, string value, Action<string> setValue, string changeWarning)
 	{
+		__builder.OpenRegion(sequence);
 		__builder.OpenElement(0, "tr");
 		__builder.AddAttribute(1, "title", title);
 		__builder.OpenElement(2, "td");
@@ -120,5 +103,6 @@ public class LSRMSettingsTable : ComponentBase
 		__builder.CloseComponent();
 		__builder.CloseElement();
 		__builder.CloseElement();
+		__builder.CloseRegion();
 	}
 }
